@@ -3,7 +3,7 @@
 <body>
 <form runat="server">
 <h2><%= GlobalParam.glo_message_Title %></h2>
-<asp:TextBox ID="SNlist" TextMode="MultiLine" runat="server" /><br />
+<asp:TextBox ID="SNlist" TextMode="MultiLine" Rows="15" runat="server" /><br />
 <asp:CheckBox ID="Common" Text="Common" Checked="true" runat="server" />
 <asp:CheckBox ID="Russia" Text="Russia" runat="server" />
 <asp:Button ID="export" Text="Export" OnClick="submit_Click" runat="server" />

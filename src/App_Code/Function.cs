@@ -93,8 +93,14 @@ public class Function
         {
             for (int i = 0; i < GlobalParam.glo_result_count; i++)
             {
-                write_report(GlobalParam.glo_Source_Zip_filename, "Common.txt", GlobalParam.glo_result[i]);
-                write_report(GlobalParam.glo_Source_Zip_russiafilename, "Russia.txt", GlobalParam.glo_result[i]);
+                test_result result = GlobalParam.glo_result[i];
+                string items = "";
+                foreach (DataRow value in DataBase.query(GlobalParam.glo_Con[result.bench - 1], "select * from result_item where result_id = @p0", result.result_id).Rows)
+                {
+                    items += "\n" + GlobalParam.glo_item.Select("item_id = '" + value["item_id"] + "'")[0]["item_name"] + ": " + value["item_value"];
+                }
+                write_report(GlobalParam.glo_Source_Zip_filename, "Common.txt", result, items);
+                write_report(GlobalParam.glo_Source_Zip_russiafilename, "Russia.txt", result, items);
             }
         }
         catch (Exception ex)
@@ -104,16 +110,11 @@ public class Function
         return 1;
     }
 
-    void write_report(string folder, string template, test_result result)
+    void write_report(string folder, string template, test_result result, string items)
     {
         if (folder == "")
         {
             return;
-        }
-        string items = "";
-        foreach (DataRow value in DataBase.query(GlobalParam.glo_Con[result.bench - 1], "select * from result_item where result_id = @p0", result.result_id).Rows)
-        {
-            items += "\n" + GlobalParam.glo_item.Select("item_id = '" + value["item_id"] + "'")[0]["item_name"] + ": " + value["item_value"];
         }
         string text = String.Format(File.ReadAllText(GlobalParam.glo_Report_Template_Path + "\\" + template), result.barcode, GlobalParam.glo_product.Rows[result.p_inx]["product_name"], result.sn, result.bench, result.test_time, result.station, result.oper, result.final_result, items);
         Directory.CreateDirectory(folder);

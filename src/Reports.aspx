@@ -1,6 +1,4 @@
 <%@ Page Language="C#" CodeFile="Reports.aspx.cs" Inherits="Reports" %>
-<html>
-<body>
 <form runat="server">
 <h2><%= GlobalParam.glo_message_Title %></h2>
 <asp:TextBox ID="SNlist" TextMode="MultiLine" Rows="15" runat="server" /><br />
@@ -9,5 +7,3 @@
 <asp:Button ID="export" Text="Export" OnClick="submit_Click" runat="server" />
 <asp:LinkButton ID="lnkOut" Text="Log out" OnClick="lnkOut_Click" runat="server" />
 </form>
-</body>
-</html>

@@ -13,7 +13,7 @@ public partial class Reports : System.Web.UI.Page
     Function function = new Function();
     protected void Page_Load(object sender, EventArgs e)
     {
-        if (!Page.IsPostBack)
+        if (!Page.IsPostBack || !"Yes".Equals(Session["AuthenticateUser"]))
         {
             // The session flag must equal "Yes" exactly. Logout sets it to "No", which sends the
             // user back to the login page.
@@ -21,8 +21,6 @@ public partial class Reports : System.Web.UI.Page
             {
                 //initial the global variables
                 GlobalParam.glo_message_Title = "Northwind Meter Test Report Export System";
-                // These connections are static, so every page load replaces them for all users of
-                // the application. Slot 9 becomes the default DataBase connection.
                 GlobalParam.glo_Con[0] = new System.Data.SqlClient.SqlConnection(ConfigurationManager.ConnectionStrings["glo_Con1"].ToString());
                 GlobalParam.glo_Con[1] = new System.Data.SqlClient.SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["glo_Con2"].ToString());
                 GlobalParam.glo_Con[2] = new System.Data.SqlClient.SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["glo_Con3"].ToString());
@@ -205,6 +203,7 @@ public partial class Reports : System.Web.UI.Page
             if (GlobalParam.info_vaild == 1)
             {
                 MessageBox(GlobalParam.glo_info);
+                return;
             }
 
             if (flag_retmsg == 1)

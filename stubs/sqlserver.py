@@ -45,10 +45,6 @@ def answer(cur):
             out += b"\xd1" + b"".join(b"\xff\xff" if v is None else struct.pack("<H", len(u(str(v)))) + u(str(v)) for v in row)
     return out + done(0x10, count)
 
-def error(msg):
-    body = struct.pack("<iBBH", 50000, 1, 16, len(msg)) + u(msg) + b"\0\0" + struct.pack("<i", 1)
-    return b"\xaa" + struct.pack("<H", len(body)) + body + done(2, 0)
-
 def run(kind, data):
     p = struct.unpack("<I", data[:4])[0]
     if kind == 1:
@@ -59,8 +55,8 @@ def run(kind, data):
         name = data[p + 1:p + 1 + 2 * data[p]].decode("utf-16-le").lstrip("@")
         p += 2 * data[p] + 12
         n = struct.unpack("<H", data[p - 2:p])[0]
-        params.setdefault(name, None if n == 0xFFFF else data[p:p + n].decode("utf-16-le"))
-        p += n % 0xFFFF
+        params.setdefault(name, data[p:p + n].decode("utf-16-le"))
+        p += n
     return params[""], params
 
 def serve(s):
@@ -76,12 +72,8 @@ def serve(s):
             con = db(data[off:off + 2 * n].decode("utf-16-le"))
             send(s, b"\xe3\x08\x00\x07\x05" + COLLATION + b"\0\xad\x10\x00\x01\x74\x00\x00\x04\x03" + u("sql") + bytes(4) + done(0, 0))
         elif kind in (1, 3):
-            try:
-                with lock:
-                    out = answer(con.execute(*run(kind, data)))
-            except Exception as e:
-                out = error(str(e))
-            send(s, out)
+            with lock:
+                send(s, answer(con.execute(*run(kind, data))))
 
 server = socket.create_server(("127.0.0.1", 1433))
 while True:

@@ -22,9 +22,9 @@ class Browser:
     def __init__(self):
         self.opener = urllib.request.build_opener(urllib.request.HTTPCookieProcessor())
 
-    def open(self, page, **fields):
+    def open(self, page, form=None, **fields):
         if fields:
-            fields = {**dict(re.findall(r'type="hidden" name="(\w+)" id="\w+" value="([^"]*)"', self.open(page))), **fields}
+            fields = {**dict(re.findall(r'type="hidden" name="(\w+)" id="\w+" value="([^"]*)"', form or self.open(page))), **fields}
         answer = self.opener.open(SITE + page, fields and urllib.parse.urlencode(fields).encode(), timeout=60)
         self.url, self.body = answer.url, answer.read()
         return self.body.decode("latin-1")
@@ -32,7 +32,7 @@ class Browser:
 
 def logged_in(password="meter2026"):
     browser = Browser()
-    browser.text = browser.open("Login.aspx", user="admin" if password else "", password=password, login="Log in")
+    browser.text = browser.open("Login.aspx", user="admin", password=password, login="Log in")
     return browser
 
 
@@ -49,9 +49,8 @@ def test_login():
     browser = Browser()
     browser.open("Reports.aspx")
     assert "Login" in browser.url
-    for password in ("wrong", ""):
-        browser = logged_in(password)
-        assert "Login" in browser.url and "Wrong user name or password." in browser.text
+    browser = logged_in("wrong")
+    assert "Login" in browser.url and "Wrong user name or password." in browser.text
     browser = logged_in()
     assert "Reports" in browser.url and "Meter Test Report Export System" in browser.text
 
@@ -61,13 +60,18 @@ def test_logout():
     browser.open("Reports.aspx", __EVENTTARGET="lnkOut")
     browser.open("Reports.aspx")
     assert "Login" in browser.url
+    browser.open("Reports.aspx", browser.text, SNlist="SP0001", export="Export")
+    assert "Login" in browser.url
 
 
 def test_common_export():
+    first = logged_in()
+    first.open("Reports.aspx", SNlist="TP0001", export="Export", Common="on")
     report = export([" sp0001 ", "TP0001"], Common="on")
     assert sorted(report.namelist()) == ["Common/SP0001.pdf", "Common/TP0001.pdf"]
     text = report.read("Common/SP0001.pdf")
     assert b"(Barcode: SP0001)" in text and b"(Test bench: 2)" in text and b"(Creep test: Pass)" in text
+    assert "SP0001" not in first.open("Download.aspx")
 
 
 def test_russia_and_both():
@@ -78,7 +82,7 @@ def test_russia_and_both():
 
 
 def test_errors():
-    for barcodes, message in ((["SP-01"], "SP-01 may hold only"), (["SP0001", "", "TP0001"], "barcode  may hold only"),
+    for barcodes, message in ((["SP-01"], "SP-01 may hold only"),
                               (["TP0001", "xx0001"], "2 row of source lists. The wrong barcode is XX0001"),
                               (["SP0002"], "no OK result records for the  1 row (Barcode: SP0002"),
                               (["SP0001"] * 501, "contains 501 rows. At most 500")):

@@ -12,7 +12,7 @@ public class DataBase
 
     public static DataTable query(SqlConnection connection, string sql, params string[] values)
     {
-        SqlCommand command = new SqlCommand(sql, connection ?? con);
+        SqlCommand command = new SqlCommand(sql, new SqlConnection((connection ?? con).ConnectionString));
         for (int i = 0; i < values.Length; i++)
         {
             command.Parameters.AddWithValue("@p" + i, values[i]);

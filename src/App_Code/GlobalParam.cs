@@ -1,5 +1,7 @@
+using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.Web;
 
 public struct test_result
 {
@@ -9,9 +11,12 @@ public struct test_result
 
 public class GlobalParam
 {
-    public static string glo_message_Title, glo_Report_Template_Path, glo_7zsource_path, glo_info, glo_User_Virtual_Path, glo_Source_Zip_filename, glo_Source_Zip_russiafilename;
-    public static int info_vaild, glo_result_count;
+    public static string glo_message_Title, glo_Report_Template_Path, glo_7zsource_path;
+    [ThreadStatic] public static string glo_info, glo_Source_Zip_filename, glo_Source_Zip_russiafilename;
+    [ThreadStatic] public static int info_vaild, glo_result_count;
+    [ThreadStatic] static test_result[] result;
     public static SqlConnection[] glo_Con = new SqlConnection[10];
-    public static test_result[] glo_result = new test_result[500];
+    public static test_result[] glo_result { get { return result ?? (result = new test_result[500]); } }
+    public static string glo_User_Virtual_Path { get { return (string)HttpContext.Current.Session["path"]; } set { HttpContext.Current.Session["path"] = value; } }
     public static DataTable glo_product, glo_item;
 }

@@ -56,7 +56,7 @@ public partial class Reports : System.Web.UI.Page
 
         // Clearing the shared message state stops a later call from showing the same text again.
         GlobalParam.glo_info = "";
-        GlobalParam.info_vaild = 0;
+        GlobalParam.info_valid = 0;
     }
 
     protected void submit_Click(object sender, EventArgs e)
@@ -100,7 +100,7 @@ public partial class Reports : System.Web.UI.Page
 
             if (retp != 1)
             {
-                if (GlobalParam.info_vaild == 1)
+                if (GlobalParam.info_valid == 1)
                 {
                     MessageBox(GlobalParam.glo_info);
                 }
@@ -143,7 +143,7 @@ public partial class Reports : System.Web.UI.Page
             }
             else
             {
-                if (GlobalParam.info_vaild == 1)
+                if (GlobalParam.info_valid == 1)
                 {
                     MessageBox(GlobalParam.glo_info);
                 }
@@ -159,7 +159,7 @@ public partial class Reports : System.Web.UI.Page
             }
             else
             {
-                if (GlobalParam.info_vaild == 1)
+                if (GlobalParam.info_valid == 1)
                 {
                     MessageBox(GlobalParam.glo_info);
                 }
@@ -175,7 +175,7 @@ public partial class Reports : System.Web.UI.Page
             }
             else
             {
-                if (GlobalParam.info_vaild == 1)
+                if (GlobalParam.info_valid == 1)
                 {
                     MessageBox(GlobalParam.glo_info);
                 }
@@ -186,7 +186,7 @@ public partial class Reports : System.Web.UI.Page
 
         // An export can succeed and still leave a message. flag_retmsg records this so the
         // redirect below does not replace the page that shows the alert.
-        if (GlobalParam.info_vaild == 1)
+        if (GlobalParam.info_valid == 1)
         {
             MessageBox(GlobalParam.glo_info);
             flag_retmsg = 1;
@@ -200,7 +200,7 @@ public partial class Reports : System.Web.UI.Page
             // expected to have set the names it needs.
             function.WinrarZipFile(GlobalParam.glo_Source_Zip_filename, GlobalParam.glo_Source_Zip_russiafilename, GlobalParam.glo_User_Virtual_Path + "\\" + "Report.zip");
 
-            if (GlobalParam.info_vaild == 1)
+            if (GlobalParam.info_valid == 1)
             {
                 MessageBox(GlobalParam.glo_info);
                 return;

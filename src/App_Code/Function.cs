@@ -20,7 +20,7 @@ public class Function
     int fail(string message)
     {
         GlobalParam.glo_info = message;
-        GlobalParam.info_vaild = 1;
+        GlobalParam.info_valid = 1;
         return 0;
     }
 

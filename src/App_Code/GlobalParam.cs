@@ -13,7 +13,7 @@ public class GlobalParam
 {
     public static string glo_message_Title, glo_Report_Template_Path, glo_7zsource_path;
     [ThreadStatic] public static string glo_info, glo_Source_Zip_filename, glo_Source_Zip_russiafilename;
-    [ThreadStatic] public static int info_vaild, glo_result_count;
+    [ThreadStatic] public static int info_valid, glo_result_count;
     [ThreadStatic] static test_result[] result;
     public static SqlConnection[] glo_Con = new SqlConnection[10];
     public static test_result[] glo_result { get { return result ?? (result = new test_result[500]); } }

@@ -62,7 +62,7 @@ public partial class Reports : System.Web.UI.Page
     protected void submit_Click(object sender, EventArgs e)
     {
         string SourceText;
-        string[] List_Barcode = new string[500];
+        string[] List_Barcode;
         int retp, rets;
         String userip;
         int flag_export_file = 0, flag_retmsg = 0;
@@ -82,7 +82,7 @@ public partial class Reports : System.Web.UI.Page
             return;
         }
         //creat a virtual folder to store the zip files and pdf files for each user
-        userip = "virtual_file/v" + Request.UserHostAddress.ToString().Replace(":", ".") + Request.GetHashCode().ToString();
+        userip = "virtual_file/v" + Request.UserHostAddress.Replace(":", ".") + Request.GetHashCode().ToString();
         GlobalParam.glo_User_Virtual_Path = MapPath(userip);
 
         if (!System.IO.Directory.Exists(GlobalParam.glo_User_Virtual_Path))

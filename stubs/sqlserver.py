@@ -69,7 +69,8 @@ def serve(s):
             send(s, struct.pack(">BHHBHHB", 0, 11, 6, 1, 17, 1, 255) + bytes(6) + b"\x02")
         elif kind == 0x10:
             off, n = struct.unpack("<HH", data[68:72])
-            con = db(data[off:off + 2 * n].decode("utf-16-le"))
+            with lock:
+                con = db(data[off:off + 2 * n].decode("utf-16-le"))
             send(s, b"\xe3\x08\x00\x07\x05" + COLLATION + b"\0\xad\x10\x00\x01\x74\x00\x00\x04\x03" + u("sql") + bytes(4) + done(0, 0))
         elif kind in (1, 3):
             with lock:
